@@ -40,6 +40,7 @@ namespace CytaVo.Instalador
                     case "auto": o.Auto = true; break;
                     case "sin64": o.Sin64 = true; break;
                     case "video": o.Video = true; break;
+                    case "prueba": o.Prueba = valor; break;
                 }
             }
             return o;
