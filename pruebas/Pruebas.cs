@@ -21,9 +21,6 @@ namespace CytaVo.Instalador
         public void LosDatosDelPaqueteConcuerdan()
         {
             Assert.EndsWith("-" + Datos.Version + ".exe", Datos.Url);
-            Opciones o = new Opciones();
-            Assert.Equal(Datos.Url, o.Paquete);
-            Assert.Equal(Datos.Huella, o.Huella);
         }
     }
 }

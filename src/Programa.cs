@@ -10,8 +10,8 @@ namespace CytaVo.Instalador
 {
     internal class Opciones
     {
-        public string Paquete = "https://descargas.example/navegador/NavegadorCytaVoSetup-completo-0.1.33.exe";
-        public string Huella = "54b737af57b29ae37b2169cd1778e315be62d8ce5120536ef3c3f653eeab5c49";
+        public string Paquete = Datos.Url;
+        public string Huella = Datos.Huella;
         public string Prueba;
         public string Tema;
         public string Fotos;
